@@ -13,13 +13,11 @@ public class CharacterInputController : MonoBehaviour
 
         _controller = GetComponent<CharacterController>() as CharacterController;
         _manager = FindObjectOfType<GameManager>();
-        // This assignment runs before the null check below, so a missing GameManager throws here
-        // before the error is logged.
-        _manager.InputController = this;
-
         if(_manager == null) {
             Debug.LogError("Couldn't find GameManager.");
         }
+
+        _manager.InputController = this;
 
         // Starts facing Vector3.back.
         transform.forward = Vector3.back;

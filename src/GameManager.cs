@@ -54,9 +54,7 @@ public class GameManager : MonoBehaviour
         SwitchColliders(_red, false);
         SwitchColliders(_green, false);
 
-        // The upper bound is exclusive for ints, so only 0 or 1 occur and the Red start is never
-        // picked.
-        int random = Random.Range(0, 2);
+        int random = Random.Range(0, 3);
 
         GameObject spawn = GameObject.FindGameObjectWithTag("Green");
 
