@@ -50,8 +50,8 @@ public static class Program
         Piece("Yellow", 2, null);
         Piece("Blue", 2, null);
         Piece("Blue", 4, "StartBlue");
-        Piece("Green", 6, null);
         Piece("Finish", 8, null);
+        Piece("Green", 6, null);
         var trigger = Make("Audio Trigger", new Vector3(6, 0, 0), null);
         trigger.AddComponent<AudioTriggerScript>();
         trigger.AddComponent<AudioSource>();

@@ -73,4 +73,135 @@ public class GameTests
         Object.Instantiate(Program.PlayerPrefab, Vector3.zero, new Quaternion(0, 0, 0, 1));
         Assert.Contains("Couldn't find GameManager.", Logged(""));
     }
+
+    [Fact]
+    public void TitleWaitsForAKeyThenLoadsTheLevel()
+    {
+        Run("");
+        Assert.Equal(0, Application.loadedLevel);
+        Run("x");
+        Assert.Equal(1, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void HorizontalMovesAndTurnsThePlayerAndWhatIsUnderfootFollows()
+    {
+        Begin(YellowSeed);
+        var input = Manager.InputController;
+        Run("Horizontal=1");
+        Assert.Equal(new Vector3(input.Acceleration * Program.FrameTime, 0.5f, 0), Player.position);
+        Assert.Equal(new Vector3(1, 0, 0), Player.forward);
+        Assert.Equal(new[] { "Yellow" }, input.UnderMyFeet.Select(o => o.tag));
+        Run("Horizontal=1");
+        Assert.Equal(new[] { "Yellow", "Blue" }, input.UnderMyFeet.Select(o => o.tag));
+    }
+
+    [Fact]
+    public void RequestedColourFadesInThenTakesOverAndTheOldFadesOut()
+    {
+        Begin(YellowSeed);
+        Run("Horizontal=1", 6);
+        Run("Blue");
+        Run("");
+        Assert.InRange(Program.Opacity("Blue"), 0.1f, 0.9f);
+        Run("", 4);
+        Assert.Equal(EGameState.Blue, Manager.GameState);
+        Assert.Equal("Blue", Player.GetComponent<Renderer>().material.name);
+        AssertWalls("Blue", true);
+        AssertWalls("Yellow", false);
+        Run("", 5);
+        Assert.Equal(0, Program.Opacity("Yellow"), 0.001f);
+    }
+
+    [Fact]
+    public void SwitchCompletingOnTheCurrentColourIsCancelled()
+    {
+        Begin(YellowSeed);
+        Run("Blue");
+        Run("", 5);
+        Assert.Equal(EGameState.Yellow, Manager.GameState);
+        AssertWalls("Blue", false);
+        Run("", 5);
+        Assert.Equal(0, Program.Opacity("Blue"), 0.001f);
+    }
+
+    [Fact]
+    public void OnAJunctionTheSwitchWaitsWithItsWallsOffAndIgnoresRequestsUntilSteppedOff()
+    {
+        Begin(YellowSeed);
+        Run("Horizontal=1", 2);
+        Run("Blue");
+        Run("", 5);
+        Assert.Equal(EGameState.Yellow, Manager.GameState);
+        Assert.All(Manager.InputController.UnderMyFeet, piece => Assert.False(WallOn(piece)));
+        Run("Red");
+        Run("");
+        Assert.Equal(0, Program.Opacity("Red"));
+        Run("Horizontal=1", 4);
+        Run("");
+        Assert.Equal(EGameState.Blue, Manager.GameState);
+    }
+
+    [Fact]
+    public void RequestsForTheCurrentColourOrDuringAFadeOutAreIgnored()
+    {
+        Begin(YellowSeed);
+        Run("Yellow");
+        Run("");
+        Assert.Equal(1, Program.Opacity("Yellow"));
+        Run("Blue");
+        Run("", 5);
+        Run("Red");
+        Run("");
+        Assert.Equal(0, Program.Opacity("Red"));
+    }
+
+    [Fact]
+    public void PendingSwitchOverNothingLogsAndWaits()
+    {
+        Begin(YellowSeed);
+        Run("Vertical=1", 4);
+        Run("Blue");
+        Assert.Contains("Standing on nothing", Logged("", 6));
+        Assert.Equal(EGameState.Yellow, Manager.GameState);
+    }
+
+    [Fact]
+    public void FinishAloneEndsTheLevelAndReturnsToTheTitle()
+    {
+        Begin(BlueSeed);
+        var manager = Manager;
+        var camera = Camera.main;
+        Run("Horizontal=5");
+        Run("");
+        Assert.Equal(EGameState.Blue, manager.GameState);
+        Run("Horizontal=1");
+        Run("Horizontal=1");
+        Assert.Equal(EGameState.GameOver, manager.GameState);
+        Assert.Equal(7.6f, manager.InputController.transform.position.x, 0.001f);
+        Run("");
+        Assert.Equal(manager.CameraZoomOutSize, camera.orthographicSize);
+        Assert.Equal(0, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void CameraFollowsThePlayersXAndZAtItsDistance()
+    {
+        Begin(YellowSeed);
+        Run("Horizontal=1 Vertical=1");
+        Run("");
+        var camera = Camera.main.GetComponent<CameraFollow>();
+        Assert.Equal(new Vector3(Player.position.x, camera.Distance, Player.position.z), camera.transform.position);
+    }
+
+    [Fact]
+    public void WalkingIntoTheTriggerPlaysItsSoundAndTurnsItsBoxOff()
+    {
+        Begin(YellowSeed);
+        var trigger = Object.FindObjectOfType<AudioTriggerScript>();
+        Assert.False(trigger.audio.isPlaying);
+        Run("Horizontal=9");
+        Assert.True(trigger.audio.isPlaying);
+        Assert.False(trigger.GetComponent<BoxCollider>().enabled);
+    }
 }
