@@ -16,10 +16,7 @@ public static class Program
         Setup();
         string line;
         while ((line = Console.ReadLine()) != null)
-        {
-            Frame(line);
-            Console.WriteLine(Show());
-        }
+            Frame(line, () => Console.WriteLine(Show()));
     }
 
     /// <summary>Makes the assets, registers the two build levels and loads the title.</summary>
@@ -80,8 +77,9 @@ public static class Program
     }
 
     /// <summary>Runs one frame: Axis=value holds that axis, another token presses that button, and
-    /// any token counts as a key held.</summary>
-    public static void Frame(string line)
+    /// any token counts as a key held. Render shows the frame before a level that it asked for
+    /// loads.</summary>
+    public static void Frame(string line, Action render = null)
     {
         var tokens = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         Input.Axes.Clear();
@@ -94,7 +92,7 @@ public static class Program
                 Input.ButtonsDown.Add(pair[0]);
         }
         Input.anyKey = tokens.Length > 0;
-        Engine.Frame(FrameTime);
+        Engine.Frame(FrameTime, render);
     }
 
     public static float Opacity(string colour) =>

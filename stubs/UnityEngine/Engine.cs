@@ -13,8 +13,9 @@ namespace UnityEngine
         internal static bool InFrame;
 
         /// <summary>Start on the scene's behaviours that have not started, then Update on all that
-        /// were there when the frame began, then a pending level load.</summary>
-        public static void Frame(float deltaTime)
+        /// were there when the frame began, then the host's render of the frame, then a pending
+        /// level load.</summary>
+        public static void Frame(float deltaTime, Action render = null)
         {
             Time.deltaTime = deltaTime;
             InFrame = true;
@@ -27,6 +28,7 @@ namespace UnityEngine
             foreach (var behaviour in behaviours)
                 Send(behaviour, "Update");
             InFrame = false;
+            render?.Invoke();
             Application.LoadPending();
         }
 
