@@ -11,7 +11,7 @@ public class CharacterInputController : MonoBehaviour
     {
         UnderMyFeet = new List<GameObject>();
 
-        _controller = GetComponent<CharacterController>() as CharacterController;
+        _controller = GetComponent<CharacterController>();
         _manager = FindObjectOfType<GameManager>();
         if(_manager == null) {
             Debug.LogError("Couldn't find GameManager.");
