@@ -79,12 +79,11 @@ public class GameManager : MonoBehaviour
                 break;
         }
 
-        Vector3 position = spawn.transform.position;
-        var pos = new Vector3(position.x, 0.5f, spawn.transform.position.z);
+        var pos = new Vector3(spawn.transform.position.x, 0.5f, spawn.transform.position.z);
 
         // The player reference is not kept; CharacterInputController registers itself with the
         // manager in its own Start.
-        var player = Instantiate(Player, pos, new Quaternion(0f, 0.7f, -0.7f, 0f));
+        Instantiate(Player, pos, new Quaternion(0f, 0.7f, -0.7f, 0f));
 
         _cameraStartSize = Camera.main.orthographicSize;
     }
