@@ -101,8 +101,7 @@ public class CharacterInputController : MonoBehaviour
         // Rebuilt every frame; GameManager reads it to decide finish and when a colour switch may
         // complete.
         UnderMyFeet.Clear();
-        Vector3 down = new Vector3(0, -1, 0);
-        Ray ray = new Ray(transform.position, down);
+        Ray ray = new Ray(transform.position, Vector3.down);
 
         // Only objects within 5 units straight below count.
         if (Physics.Raycast(ray, 5.0f))

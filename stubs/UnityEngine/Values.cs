@@ -10,6 +10,7 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 back => new Vector3(0, 0, -1);
+        public static Vector3 down => new Vector3(0, -1, 0);
         public float this[int axis] => axis == 0 ? x : axis == 1 ? y : z;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
