@@ -230,8 +230,8 @@ public class GameManager : MonoBehaviour
     {
         foreach (var obj in gameObjects)
         {
-            var comp = obj.GetComponentsInChildren<MeshCollider>();
-            foreach (var col in comp)
+            var colliders = obj.GetComponentsInChildren<MeshCollider>();
+            foreach (var col in colliders)
             {
                 if (col.tag == "Wall")
                 {
