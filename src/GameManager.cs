@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
 
         int random = Random.Range(0, 3);
 
-        GameObject spawn = GameObject.FindGameObjectWithTag("Green");
+        GameObject spawn = null;
 
         switch (random) {
             case (0):
